@@ -57,7 +57,7 @@ namespace Automation
 			{
 				// A missing file returns an empty list without starting a project or quitting the
 				// application.
-				if (!File.Exists(fileName))
+				if (!System.IO.File.Exists(fileName))
 				{
 					return tasks;
 				}

@@ -1,0 +1,11 @@
+namespace Protection
+{
+	/// <summary>
+	/// Whether a ProjectApplication may start a new document (Active) or has one started (Inactive).
+	/// </summary>
+	public enum ProtectionState
+	{
+		Active,
+		Inactive
+	}
+}

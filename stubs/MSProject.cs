@@ -91,29 +91,37 @@ namespace Microsoft.Office.Interop.MSProject
 			{
 				root.Add(new XElement(Project.Ns + "Tasks"));
 			}
-			List<Task> tasks = this.ToList();
+			List<XElement> rows = Rows().ToList();
 			int uid = project.Items("Task").Select(item => (int?)item.Element(Project.Ns + "UID") ?? 0).DefaultIfEmpty().Max() + 1;
 			XElement element = new XElement(Project.Ns + "Task", new XElement(Project.Ns + "UID", uid), new XElement(Project.Ns + "Name", name), new XElement(Project.Ns + "OutlineLevel", 1));
-			if (position <= tasks.Count)
+			if (position <= rows.Count)
 			{
-				tasks[position - 1].Element.AddBeforeSelf(element);
+				rows[position - 1].AddBeforeSelf(element);
 			}
 			else
 			{
 				root.Element(Project.Ns + "Tasks").Add(element);
 			}
 			int id = 1;
-			foreach (Task task in this)
+			foreach (XElement row in Rows())
 			{
-				task.Element.SetElementValue(Project.Ns + "ID", id++);
+				row.SetElementValue(Project.Ns + "ID", id++);
 			}
 			return new Task(project, element);
 		}
 
+		/// <summary>
+		/// A blank row, marked IsNull, is a null entry.
+		/// </summary>
 		public IEnumerator<Task> GetEnumerator()
 		{
+			return Rows().Select(element => (string)element.Element(Project.Ns + "IsNull") == "1" ? null : new Task(project, element)).GetEnumerator();
+		}
+
+		private IEnumerable<XElement> Rows()
+		{
 			// The project summary task, ID 0, is not one of the tasks.
-			return project.Items("Task").Where(element => (string)element.Element(Project.Ns + "ID") != "0").Select(element => new Task(project, element)).GetEnumerator();
+			return project.Items("Task").Where(element => (string)element.Element(Project.Ns + "ID") != "0");
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -157,7 +165,7 @@ namespace Microsoft.Office.Interop.MSProject
 		/// The tasks that this task's PredecessorLink elements name by UID.
 		/// </summary>
 		public IEnumerable<Task> PredecessorTasks => Element.Elements(Project.Ns + "PredecessorLink")
-			.SelectMany(link => project.Tasks.Where(task => task.Text("UID") == (string)link.Element(Project.Ns + "PredecessorUID")));
+			.SelectMany(link => project.Tasks.Where(task => task != null && task.Text("UID") == (string)link.Element(Project.Ns + "PredecessorUID")));
 
 		public void SetField(PjField field, string value)
 		{

@@ -6,6 +6,7 @@ namespace Tests
 	using System.Linq;
 	using Automation;
 	using MeltaZa.Utils;
+	using Protection;
 	using Xunit;
 
 	public class JobTests
@@ -22,7 +23,7 @@ namespace Tests
 		{
 			string output = Path.GetTempFileName();
 			Program.Main(new[] { Sample, output });
-			Assert.Equal(new[] { "Sample", "Design", "Draft", "Build" }, Names(MSProject.Read(output)));
+			Assert.Equal(new[] { "Sample", "Design", "Draft", null, "Build" }, Names(MSProject.Read(output)));
 		}
 
 		[Fact]
@@ -33,13 +34,23 @@ namespace Tests
 			Assert.Equal(new[] { "1", "2", "1" }, tasks.Select(task => task.OutlineLevel));
 			Assert.Equal(new[] { "", "Alice", "" }, tasks.Select(task => task.ResourceNames));
 			Assert.Null(tasks[0].PredecessorTasks);
-			Assert.EndsWith("Design", tasks[2].PredecessorTasks);
+			string separator = Licensing.ProtectionGuard.DecodeBase64("OgA=");
+			Assert.Equal("1" + separator + "Design,1.1" + separator + "Draft", tasks[2].PredecessorTasks);
 		}
 
 		[Fact]
-		public void ReadTasksOfAMissingFileIsEmpty()
+		public void ReadTasksOfAMissingFileIsEmptyAndAFileThatFailsToOpenIsClosed()
 		{
 			Assert.Empty(new ProjectApplication().ReadTasks(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml")));
+
+			string corrupt = Path.GetTempFileName();
+			MeltaZa.Utils.File.Write(corrupt, "not a project");
+			ProjectApplication reader = new ProjectApplication();
+			Assert.ThrowsAny<Exception>(() => reader.ReadTasks(corrupt));
+			Assert.Equal(ProtectionState.Active, reader.State);
+			ProjectApplication converter = new ProjectApplication();
+			Assert.ThrowsAny<Exception>(() => converter.OpenProjectAs(Path.GetTempFileName(), corrupt));
+			Assert.Equal(ProtectionState.Active, converter.State);
 		}
 
 		[Fact]

@@ -11,7 +11,7 @@ namespace Automation
 		internal static void Main(string[] args)
 		{
 			ProjectApplication application = new ProjectApplication();
-			string file = args.Length > 0 ? args[0] : application.CreateSampleProject();
+			string file = args.Length > 0 ? args[0] : new ProjectApplication().CreateSampleProject();
 			application.ReadTasks(file);
 			if (args.Length > 1)
 			{

@@ -71,6 +71,11 @@ namespace Automation
 				{
 					foreach (Microsoft.Office.Interop.MSProject.Task task in project.Tasks)
 					{
+						// A blank row in the plan is a null entry.
+						if (task == null)
+						{
+							continue;
+						}
 						MeltaZa.Utils.Wbs wbs = new MeltaZa.Utils.Wbs();
 						string indent = "";
 						int level = task.OutlineLevel;
@@ -93,7 +98,7 @@ namespace Automation
 						wbs.Notes = task.Notes;
 						foreach (Microsoft.Office.Interop.MSProject.Task predecessor in task.PredecessorTasks)
 						{
-							wbs.PredecessorTasks = predecessor.WBS + ProtectionGuard.DecodeBase64("OgA=") + predecessor.Name;
+							wbs.PredecessorTasks += (wbs.PredecessorTasks == null ? "" : ",") + predecessor.WBS + ProtectionGuard.DecodeBase64("OgA=") + predecessor.Name;
 						}
 						Console.WriteLine(ProtectionGuard.DecodeBase64("LQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0ALQAtAC0A"));
 						Console.Out.Write(indent + ProtectionGuard.DecodeBase64("+06hUkkARAA6AA==") + task.ID);
@@ -114,9 +119,10 @@ namespace Automation
 			}
 			catch (Exception ex)
 			{
-				// If this path runs, CloseProject below is not reached, so the instance stays
-				// running and state stays Inactive.
+				// CloseProject below is not reached from here, so the instance is closed and quit
+				// before the error goes on.
 				tasks = new System.Collections.Generic.List<MeltaZa.Utils.Wbs>();
+				CloseProject();
 				throw ex;
 			}
 			// Closing here also quits the application, so each successful read ends with no
@@ -189,6 +195,7 @@ namespace Automation
 			}
 			catch (Exception ex)
 			{
+				CloseProject();
 				throw ex;
 			}
 			return saveFileName;
@@ -217,9 +224,16 @@ namespace Automation
 			}
 			finally
 			{
-				// Closing without saving means only the copy written by FileSaveAs exists.
-				converter.FileClose(PjSaveType.pjDoNotSave, false);
-				converter.Quit(PjSaveType.pjDoNotSave);
+				// Closing without saving means only the copy written by FileSaveAs exists. A close
+				// that fails, as after a failed open, neither hides the first error nor skips Quit.
+				try
+				{
+					converter?.FileClose(PjSaveType.pjDoNotSave, false);
+				}
+				catch
+				{
+				}
+				converter?.Quit(PjSaveType.pjDoNotSave);
 				try
 				{
 					Marshal.ReleaseComObject(converter);

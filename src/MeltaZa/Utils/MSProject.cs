@@ -28,6 +28,7 @@ namespace MeltaZa.Utils
 				// A binary file is converted to a temporary XML file beside it, parsed, and then
 				// deleted.
 				String file = msProject.ConvertToXml(fileName);
+				msProject.ReleaseApplication();
 				dataProject = ProjectXml.MsProjectReader.ParseXmlFile(file);
 				System.IO.File.Delete(file);
 			}

@@ -8,18 +8,18 @@ using System.Collections;
 /// <seealso cref="System.Collections.IComparer" />
 internal class ItemOrderComparer : IComparer
 {
-    public int Compare(object o, object s)
+    public int Compare(object x, object y)
     {
-		object as_;
-		object be;
+		object xOrder;
+		object yOrder;
 		// Both tables are looked up under the same decoded key; a missing entry or a non-table
 		// argument yields null.
-		as_=((o as Hashtable) [(Licensing.StringDecoder.ProtectionGuard.DecodeBase64 ("SQBEAA==")) as object]);
-		be=((s as Hashtable) [(Licensing.StringDecoder.ProtectionGuard.DecodeBase64 ("SQBEAA==")) as object]);
+		xOrder=(x as Hashtable) [Licensing.StringDecoder.ProtectionGuard.DecodeBase64 ("SQBEAA==")];
+		yOrder=(y as Hashtable) [Licensing.StringDecoder.ProtectionGuard.DecodeBase64 ("SQBEAA==")];
 		// A missing identifier on either side compares as equal, leaving that pair's relative
 		// order unchanged.
-		if((as_==null)||(be==null)) { return 0; }
-		return Convert.ToInt32 (as_) - Convert.ToInt32 (be);
+		if((xOrder==null)||(yOrder==null)) { return 0; }
+		return Convert.ToInt32 (xOrder) - Convert.ToInt32 (yOrder);
 	}
 }
 }

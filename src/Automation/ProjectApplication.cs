@@ -138,36 +138,36 @@ namespace Automation
 			{
 				CreateNewProject();
 				Project project = application.ActiveProject;
-				Microsoft.Office.Interop.MSProject.Task my_wbs = null;
+				Microsoft.Office.Interop.MSProject.Task task = null;
 				// The second argument is the insertion position. Tasks go in as 1 to 4 so that
 				// each level-2 task sits directly under the level-1 task before it.
-				my_wbs = project.Tasks.Add(ProtectionGuard.DecodeBase64("VABhAHMAawAxAA=="), 1);
+				task = project.Tasks.Add(ProtectionGuard.DecodeBase64("VABhAHMAawAxAA=="), 1);
 
-				my_wbs.Start = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxAA=="));
-				my_wbs.Finish = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxADgA"));
+				task.Start = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxAA=="));
+				task.Finish = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxADgA"));
 
-				my_wbs.SetField(PjField.pjTaskName, ProtectionGuard.DecodeBase64("VABhAHMAawAxAA=="));
-				my_wbs = null;
-				my_wbs = project.Tasks.Add(ProtectionGuard.DecodeBase64("VABhAHMAawAxAC0AMQA="), 2);
-				my_wbs.Start = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQA4AA=="));
-				my_wbs.Finish = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAyADgA"));
+				task.SetField(PjField.pjTaskName, ProtectionGuard.DecodeBase64("VABhAHMAawAxAA=="));
+				task = null;
+				task = project.Tasks.Add(ProtectionGuard.DecodeBase64("VABhAHMAawAxAC0AMQA="), 2);
+				task.Start = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQA4AA=="));
+				task.Finish = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAyADgA"));
 				// Level 2 makes this task a subtask of the one added just before it.
-				my_wbs.OutlineLevel = 2;
-				my_wbs.SetField(PjField.pjTaskNotes, ProtectionGuard.DecodeBase64("agBhAGMAawAsAHQAbwBtACwAcwBhAG0AdQBlAGwA"));
-				my_wbs = null;
-				my_wbs = project.Tasks.Add(ProtectionGuard.DecodeBase64("VABhAHMAawAyAA=="), 3);
-				my_wbs.Start = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxADEA"));
-				my_wbs.Finish = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxADgA"));
-				my_wbs.SetField(PjField.pjTaskName, ProtectionGuard.DecodeBase64("VABhAHMAawAyAA=="));
-				my_wbs.Notes = my_wbs.Notes + ProtectionGuard.DecodeBase64("2Y8vZktt1YtYZIGJLgAuAC4ALgA=");
-				my_wbs.OutlineLevel = 1;
+				task.OutlineLevel = 2;
+				task.SetField(PjField.pjTaskNotes, ProtectionGuard.DecodeBase64("agBhAGMAawAsAHQAbwBtACwAcwBhAG0AdQBlAGwA"));
+				task = null;
+				task = project.Tasks.Add(ProtectionGuard.DecodeBase64("VABhAHMAawAyAA=="), 3);
+				task.Start = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxADEA"));
+				task.Finish = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxADgA"));
+				task.SetField(PjField.pjTaskName, ProtectionGuard.DecodeBase64("VABhAHMAawAyAA=="));
+				task.Notes = task.Notes + ProtectionGuard.DecodeBase64("2Y8vZktt1YtYZIGJLgAuAC4ALgA=");
+				task.OutlineLevel = 1;
 
-				my_wbs = null;
-				my_wbs = project.Tasks.Add(ProtectionGuard.DecodeBase64("VABhAHMAawAyAC0AMQA="), 4);
-				my_wbs.Start = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxADgA"));
-				my_wbs.Finish = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAyADgA"));
-				my_wbs.OutlineLevel = 2;
-				my_wbs.SetField(PjField.pjTaskNotes, ProtectionGuard.DecodeBase64("cwBhAG0AdQBlAGwA"));
+				task = null;
+				task = project.Tasks.Add(ProtectionGuard.DecodeBase64("VABhAHMAawAyAC0AMQA="), 4);
+				task.Start = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAxADgA"));
+				task.Finish = DateTime.Parse(ProtectionGuard.DecodeBase64("MgAwADAAOAAtADgALQAyADgA"));
+				task.OutlineLevel = 2;
+				task.SetField(PjField.pjTaskNotes, ProtectionGuard.DecodeBase64("cwBhAG0AdQBlAGwA"));
 
 				file = string.Format(ProtectionGuard.DecodeBase64("YwA6AFwAewAwAH0ALgBtAHAAcAA="), DateTime.Now.ToString(ProtectionGuard.DecodeBase64("eQB5AHkAeQBNAE0AZABkAGgAaABtAG0AcwBzAA==")));
 				// Saving also closes the document and quits the application.

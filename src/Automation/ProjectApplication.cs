@@ -50,9 +50,9 @@ namespace Automation
 				state = ProtectionState.Inactive;
 			}
 		}
-		public System.Collections.Generic.List<MeltaZa.Utils.Wbs> ReadTasks(string fileName)
+		public List<Wbs> ReadTasks(string fileName)
 		{
-			System.Collections.Generic.List<MeltaZa.Utils.Wbs> tasks = new System.Collections.Generic.List<MeltaZa.Utils.Wbs>();
+			List<Wbs> tasks = new List<Wbs>();
 			try
 			{
 				// A missing file returns an empty list without starting a project or quitting the
@@ -69,14 +69,14 @@ namespace Automation
 				// one list.
 				foreach (Project project in application.Projects)
 				{
-					foreach (Microsoft.Office.Interop.MSProject.Task task in project.Tasks)
+					foreach (Task task in project.Tasks)
 					{
 						// A blank row in the plan is a null entry.
 						if (task == null)
 						{
 							continue;
 						}
-						MeltaZa.Utils.Wbs wbs = new MeltaZa.Utils.Wbs();
+						Wbs wbs = new Wbs();
 						string indent = "";
 						int level = task.OutlineLevel;
 						// The indent repeats a fixed marker once per outline level, so a level-3
@@ -96,7 +96,7 @@ namespace Automation
 						wbs.PercentComplete = task.PercentComplete.ToString() + ProtectionGuard.DecodeBase64("JQA=");
 						wbs.ActualFinish = task.ActualFinish.ToString();
 						wbs.Notes = task.Notes;
-						foreach (Microsoft.Office.Interop.MSProject.Task predecessor in task.PredecessorTasks)
+						foreach (Task predecessor in task.PredecessorTasks)
 						{
 							wbs.PredecessorTasks += (wbs.PredecessorTasks == null ? "" : ",") + predecessor.WBS + ProtectionGuard.DecodeBase64("OgA=") + predecessor.Name;
 						}
@@ -121,7 +121,7 @@ namespace Automation
 			{
 				// CloseProject below is not reached from here, so the instance is closed and quit
 				// before the error goes on.
-				tasks = new System.Collections.Generic.List<MeltaZa.Utils.Wbs>();
+				tasks = new List<Wbs>();
 				CloseProject();
 				throw ex;
 			}
@@ -138,7 +138,7 @@ namespace Automation
 			{
 				CreateNewProject();
 				Project project = application.ActiveProject;
-				Microsoft.Office.Interop.MSProject.Task task = null;
+				Task task = null;
 				// The second argument is the insertion position. Tasks go in as 1 to 4 so that
 				// each level-2 task sits directly under the level-1 task before it.
 				task = project.Tasks.Add(ProtectionGuard.DecodeBase64("VABhAHMAawAxAA=="), 1);

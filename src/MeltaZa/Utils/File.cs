@@ -31,9 +31,9 @@ namespace MeltaZa.Utils
         public static void Write(string path, string text)
         {
             // Passing false for append truncates any existing file instead of adding to it.
-            StreamWriter wt = new StreamWriter(path, false, Encoding.Default);
-            wt.Write(text);
-            wt.Close();
+            StreamWriter streamWriter = new StreamWriter(path, false, Encoding.Default);
+            streamWriter.Write(text);
+            streamWriter.Close();
         }
         #endregion
     }
